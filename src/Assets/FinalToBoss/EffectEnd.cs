@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class EffectEnd : StateMachineBehaviour {
+
+	// OnStateEnter is called when a transition starts and the state machine starts to evaluate this state
+	public override void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) {
+        Destroy(this);
+	}
+}

@@ -1,0 +1,41 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.IO;
+
+
+public class SoundManager : MonoBehaviour {
+
+    public List<AudioClip> clips;	// 再生するオーディオ
+    public TextAsset seList;		// SE（効果音）の一覧
+    public AudioSource seSource;	// SE用AudioSource
+    public AudioSource musicSource;	// BGM用AudioSoruce
+
+	// Use this for initialization
+	void Start () {
+        StringReader sr = new StringReader( seList.text );	// 一行ずつ読み込む
+
+        while(sr.Peek()>=0)		// 一行づつ読み込む
+        {
+            string text = sr.ReadLine ();
+
+            if( text.Trim() == string.Empty){
+                continue;
+            }
+            clips.Add( Resources.Load<AudioClip> (text) );
+        }
+
+        sr.Close();					// 閉じる
+
+	}
+	
+	// Update is called once per frame
+	void Update () {	
+	}
+
+    public void play(int index)
+    {
+        if (index < 0 || index >= clips.Count)  return;
+
+        seSource.PlayOneShot(clips[index]);
+    }
+}
