@@ -5,6 +5,16 @@ using System.IO;
 
 public class SoundManager : MonoBehaviour {
 
+    // SEリストの位置（0〜2は銃、21はアイテム取得、22は被弾）
+    // 敵はダメージと死亡の組が3つずつ、EDはダメージが2つ
+    public enum SoundEffectType
+    {
+        DAMAGE = 3,
+        SEI_0 = 9,
+        BUNNY_0 = 15,
+        ED_DAMAGE_IF_1 = 23,
+    }
+
     public List<AudioClip> clips;	// 再生するオーディオ
     public TextAsset seList;		// SE（効果音）の一覧
     public AudioSource seSource;	// SE用AudioSource
