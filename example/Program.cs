@@ -1,8 +1,10 @@
 // Starts the game on the engine stand-in: loads the title, clicks its buttons and prints what a
 // player would see.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
+using UnityEngine.UI;
 
 static class Program
 {
@@ -13,6 +15,101 @@ static class Program
         Scenes.Register();
         UnityEngine.Random.InitState(1);
         Title();
+        Stage();
+        Death();
+    }
+
+    static GameObject Player => GameObject.Find("/Player");
+    static string Text(string name) => GameObject.Find("/Canvas/UIImage/" + name).GetComponent<Text>().text;
+    static float Alpha(string name) => GameObject.Find("/Canvas/" + name).GetComponent<CanvasRenderer>().GetAlpha();
+    static int Count(string name) => Engine.objects.Count(o => o.name == name);
+
+    // HUDと、いま見えているもの
+    static void Hud(string step)
+    {
+        var shown = new[] { "FirstCommentText", "StageClearText", "GameOverText" }.Where(n => Alpha(n) > 0)
+            .Select(n => GameObject.Find("/Canvas/" + n).GetComponent<Text>().text)
+            .Concat(new[] { "DamageEffect", "ItemGetEffect" }.Where(n => Alpha(n) > 0).Select(n => n + " " + Alpha(n)));
+        if (GameObject.Find("/Canvas/NextButton").GetComponent<CanvasGroup>().alpha > 0) shown = shown.Append("Next button");
+        if (GameObject.Find("/Canvas/Pause").GetComponent<CanvasGroup>().alpha > 0) shown = shown.Append("Pause");
+        Console.WriteLine($"  {step,-34} HP {Text("HPText"),3}  Ammo {Text("AmmoText"),3}  Score {Text("ScoreText"),6}  "
+            + $"Orbs {Text("BlueOrbText")}  cursor {(Cursor.visible ? "shown" : "hidden")} {Cursor.lockState}  [{string.Join(", ", shown)}]");
+    }
+
+    // 敵の弾をプレイヤーに向けて撃つ（敵の代わり）
+    static void ShotAtPlayer()
+    {
+        var shot = (GameObject)UnityEngine.Object.Instantiate(Scenes.enemyShot, Player.transform.position + new Vector3(0, 0, 4), Quaternion.identity);
+        shot.GetComponent<EnemyShot>().velocity = new Vector3(0, 0, -0.3f);
+        Frames(20);
+    }
+
+    static void Pick(string item)
+    {
+        Player.transform.position = GameObject.Find("/" + item).transform.position;
+        Frames(1);
+        Hud("picked " + item);
+        Player.transform.position = new Vector3(0, 1, 0);
+    }
+
+    static void Fire(int frames)
+    {
+        int effects = 0, ammo = int.Parse(Text("AmmoText")), sounds = Player.GetComponent<AudioSource>().played.Count;
+        for (int i = 0; i < frames; i++)
+        {
+            Frames(1, "Fire1");
+            effects += Count("HitEffect(Clone)");
+        }
+        Frames(1);
+        Hud($"Fire1 held {frames} frames");
+        Console.WriteLine($"    {ammo - int.Parse(Text("AmmoText"))} shots, {effects} hit effects, "
+            + $"{Player.GetComponent<AudioSource>().played.Count - sounds} sounds, gun UI Shot: {GameObject.Find("BukiUI").GetComponent<Animator>().GetBool("Shot")}");
+    }
+
+    static void Stage()
+    {
+        Console.WriteLine("== Stage \"test\" ==");
+        Engine.Load("test");
+        Frames(1);
+        Hud("start");
+        Frames(90);
+        Hud("3 s later");
+        Fire(30);
+        ShotAtPlayer();
+        Hud("an enemy shot hits the player");
+        Frames(1, "Escape");
+        Hud($"Escape: timeScale {Time.timeScale}");
+        Frames(30, "Fire1");
+        Hud("Fire1 held while paused");
+        Frames(1, "Escape");
+        Hud($"Escape again: timeScale {Time.timeScale}");
+        foreach (var item in new[] { "AID", "AMMO", "BLACK_ORB" }) Pick(item);
+        Fire(1);
+        Pick("BLUE_ORB");
+        Pick("BLUE_ORB");
+        ShotAtPlayer();
+        Hud("an enemy shot after the clear");
+        GameObject.Find("/Canvas/NextButton").SendMessage("click");
+        Frames(1);
+        Console.WriteLine($"  Next button clicked -> scene \"{SceneManager.GetActiveScene().name}\"");
+    }
+
+    static void Death()
+    {
+        Console.WriteLine($"== Stage \"{SceneManager.GetActiveScene().name}\": falling off ==");
+        Frames(90);
+        Player.transform.position = new Vector3(0, -25, 0);
+        Frames(1);
+        Hud("fell below -20");
+        Console.WriteLine($"    controller height {Player.GetComponent<CharacterController>().height}, "
+            + $"canControl {Player.GetComponent<CharacterMotor>().canControl}, MouseLook enabled {Player.GetComponent<MouseLook>().enabled}");
+        Frames(1, "Fire1");
+        Console.WriteLine($"  Fire1 at once -> scene \"{SceneManager.GetActiveScene().name}\", still dead: {!Player.GetComponent<PlayerControl>().alive}");
+        Frames(60);
+        Frames(1, "Fire1");
+        Frames(1);
+        Console.WriteLine($"  Fire1 after 2 s -> scene \"{SceneManager.GetActiveScene().name}\" loaded again");
+        Hud("start");
     }
 
     static void Frames(int count, params string[] held)
@@ -43,7 +140,7 @@ static class Program
         foreach (var m in new[] { "title", "retry" }) Click("/Canvas/GameOverMenu", m);
         Frames(1);
         Console.WriteLine($"  SystemData after {SceneManager.GetActiveScene().name} loaded again: "
-            + $"{GameObject.FindGameObjectsWithTag("GameController").Length} in the scene, the first one kept");
+            + $"{Engine.objects.Count(o => o.GetComponent<SystemData>())} in the scene, the first one kept");
         GameObject.Find("/Canvas/TitleMenu").SendMessage("quit");
         Console.WriteLine($"  TitleMenu quit() -> application quitting: {Application.quitRequested}");
     }

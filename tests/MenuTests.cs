@@ -72,7 +72,7 @@ public class MenuTests : Play
         var kept = SystemData.systemData;
         Load("Title");
         Assert.Same(kept, SystemData.systemData);
-        Assert.Single(GameObject.FindGameObjectsWithTag("GameController"));
+        Assert.Single(Engine.objects, o => o.GetComponent<SystemData>());
         typeof(SystemData).GetField("m_nScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(kept, 500);
         kept.resetForNewGame();
         Assert.Equal(0, typeof(SystemData).GetField("m_nScore", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(kept));

@@ -15,7 +15,8 @@ namespace UnityEngine
     {
         // シーン名からシーンを組み立てる処理（ホストが登録する）
         public static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
-        internal static readonly List<GameObject> objects = new List<GameObject>();
+        // シーンにあるオブジェクト（ヒエラルキー）
+        public static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> doomed = new List<Object>();
         static readonly List<(MonoBehaviour owner, IEnumerator routine, float wait, int frame)> routines =
             new List<(MonoBehaviour, IEnumerator, float, int)>();
@@ -63,6 +64,7 @@ namespace UnityEngine
                 foreach (var b in unstarted) { b.started = true; Call(b, "Start"); }
 
             var live = Behaviours().ToList();
+            var animators = objects.SelectMany(o => o.components).OfType<Animator>().ToList();  // 作られたフレームの次から動く
             foreach (var b in live) Call(b, "FixedUpdate");
             Physics.Triggers();
             foreach (var b in live.Where(b => b.enabled)) Call(b, "Update");
@@ -78,7 +80,7 @@ namespace UnityEngine
             }
             routines.RemoveAll(r => !r.owner);
 
-            foreach (var a in objects.ToArray().SelectMany(o => o.components).OfType<Animator>().Where(a => a.enabled)) a.Step();
+            foreach (var a in animators.Where(a => a.enabled && a)) a.Step();
 
             foreach (var o in doomed.ToArray()) DestroyNow(o);
             doomed.Clear();
