@@ -17,6 +17,9 @@ static class Program
         Title();
         Stage();
         Death();
+        Enemies();
+        Boss();
+        Endless();
     }
 
     static GameObject Player => GameObject.Find("/Player");
@@ -143,5 +146,88 @@ static class Program
             + $"{Engine.objects.Count(o => o.GetComponent<SystemData>())} in the scene, the first one kept");
         GameObject.Find("/Canvas/TitleMenu").SendMessage("quit");
         Console.WriteLine($"  TitleMenu quit() -> application quitting: {Application.quitRequested}");
+    }
+
+    static string State(GameObject enemy, string layer, string states)
+    {
+        int hash = enemy.GetComponent<Animator>().GetCurrentAnimatorStateInfo(layer == "Base Layer" ? 0 : 1).fullPathHash;
+        return states.Split(',').First(s => Animator.StringToHash(layer + "." + s) == hash);
+    }
+
+    // 敵の様子を1秒ごとに表示する
+    static void Watch(string name, int seconds, params string[] held)
+    {
+        for (int i = 0; i < seconds; i++)
+        {
+            Frames(30, held);
+            var enemy = GameObject.Find("/" + name);
+            var control = enemy.GetComponent<EnemyController>();
+            Console.WriteLine($"    {name} at {enemy.transform.position} HP {control.m_nHP,3} recog {control.recog,-5} "
+                + $"{State(enemy, "Base Layer", "Stand,Walk,Attack,Damage,Dying,Dead,Nupu"),-6} / {State(enemy, "AttackMove", "NotRecog,Attack,Haikai,InPosition"),-10} "
+                + $"sprite {enemy.GetComponentInChildren<SpriteRenderer>().sprite?.name}  shots flying {Count("EnemyShot(Clone)")}  "
+                + $"player HP {Text("HPText")} score {Text("ScoreText")}");
+        }
+    }
+
+    static void FaceAndShoot(string name, int seconds)
+    {
+        Player.transform.LookAt(GameObject.Find("/" + name).transform.position);
+        Console.WriteLine($"  the player turns to {name} and holds Fire1");
+        Watch(name, seconds, "Fire1");
+        Console.WriteLine($"    sounds: {string.Join(" ", Player.GetComponent<AudioSource>().played.TakeLast(4).Select(c => c.name))}");
+    }
+
+    static void Enemies()
+    {
+        Console.WriteLine("== Stage \"test\": enemies ==");
+        Engine.Load("test");
+        Frames(1);
+        Player.transform.position = new Vector3(-12, 1, 12);
+        Console.WriteLine("  the player walks up to Kei (KEI_1, a shooter) at 18");
+        Watch("Kei", 4);
+        FaceAndShoot("Kei", 2);
+        Watch("Kei", 1);
+        Player.transform.position = GameObject.Find("/Kei").transform.position;
+        Console.WriteLine("  the player walks into Kei's body");
+        Watch("Kei", 2);
+        Console.WriteLine($"    gun UI Nupu: {GameObject.Find("BukiUI").GetComponent<Animator>().GetBool("Nupu")}");
+        Player.transform.position = new Vector3(0, 1, 0);
+        Frames(1);
+        Console.WriteLine($"  the player steps out: gun UI Nupu {GameObject.Find("BukiUI").GetComponent<Animator>().GetBool("Nupu")}");
+        Player.transform.position = new Vector3(12, 1, 12);
+        Console.WriteLine("  the player walks up to Kei2 (KEI_2, melee)");
+        Watch("Kei2", 6);
+    }
+
+    static void Boss()
+    {
+        Console.WriteLine("== Stage \"LastBattle\": the boss ED ==");
+        Engine.Load("LastBattle");
+        Frames(1);
+        Hud("start");
+        Pick("BLUE_ORB");
+        Pick("BLUE_ORB");
+        Player.transform.position = new Vector3(0, 1, 20);
+        FaceAndShoot("ED", 3);
+        Hud("ED defeated");
+        var explosions = new System.Collections.Generic.HashSet<GameObject>();
+        for (int i = 0; i < 60; i++)
+        {
+            Frames(1);
+            explosions.UnionWith(Engine.objects.Where(o => o.name == "Explosion(Clone)"));
+        }
+        Console.WriteLine($"    the dead ED's explosions in 2 s: {explosions.Count}, {Count("Explosion(Clone)")} still burning");
+    }
+
+    static void Endless()
+    {
+        Console.WriteLine("== Endless mode \"Inf\" ==");
+        Engine.Load("Inf");
+        for (int i = 0; i < 4; i++)
+        {
+            Frames(75);
+            Console.WriteLine($"  {2.5f * (i + 1)} s: enemies {Engine.objects.Count(o => o.name.StartsWith("Kei") && o.name.EndsWith("(Clone)"))} "
+                + $"items {Engine.objects.Count(o => o.tag == "Item" && o.name.EndsWith("(Clone)"))} spawned, player HP {Text("HPText")}");
+        }
     }
 }

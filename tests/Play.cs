@@ -1,4 +1,6 @@
+using System.Linq;
 using UnityEngine;
+using UnityEngine.UI;
 using UnityEngine.SceneManagement;
 using Xunit;
 
@@ -36,5 +38,19 @@ public abstract class Play
     {
         GameObject.Find(path).SendMessage(method);
         Frames(1);
+    }
+
+    protected static GameObject Player => GameObject.Find("/Player");
+    protected static PlayerControl Control => Player.GetComponent<PlayerControl>();
+    protected static Animator Gun => GameObject.Find("/BukiUI").GetComponent<Animator>();
+    protected static string Hud(string name) => GameObject.Find("/Canvas/UIImage/" + name).GetComponent<Text>().text;
+    protected static int Count(string name) => Engine.objects.Count(o => o.name == name);
+
+    // アイテムの所へ行って戻る
+    protected static void Pick(string item)
+    {
+        Player.transform.position = GameObject.Find("/" + item).transform.position;
+        Frames(1);
+        Player.transform.position = new Vector3(0, 1, 0);
     }
 }

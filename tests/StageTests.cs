@@ -6,21 +6,10 @@ using Xunit;
 
 public class StageTests : Play
 {
-    static GameObject Player => GameObject.Find("/Player");
-    static PlayerControl Control => Player.GetComponent<PlayerControl>();
-    static string Hud(string name) => GameObject.Find("/Canvas/UIImage/" + name).GetComponent<Text>().text;
     static float Alpha(string name) => GameObject.Find("/Canvas/" + name).GetComponent<CanvasRenderer>().GetAlpha();
     static CanvasGroup Group(string name) => GameObject.Find("/Canvas/" + name).GetComponent<CanvasGroup>();
     static List<AudioClip> Played => Player.GetComponent<AudioSource>().played;
-    static Animator Gun => GameObject.Find("/BukiUI").GetComponent<Animator>();
-    static int HitEffects => Engine.objects.Count(o => o.name == "HitEffect(Clone)");
-
-    static void Pick(string item)
-    {
-        Player.transform.position = GameObject.Find("/" + item).transform.position;
-        Frames(1);
-        Player.transform.position = new Vector3(0, 1, 0);
-    }
+    static int HitEffects => Count("HitEffect(Clone)");
 
     static GameObject Shoot(Vector3 from, Vector3 velocity, int damage = 10)
     {
@@ -61,8 +50,11 @@ public class StageTests : Play
         Assert.True(Gun.GetBool("Shot"));
         Assert.Matches("^SE/gun_[012]$", Assert.Single(Played).name);
         Assert.Equal(new Vector3(0, 1.6f, 50), GameObject.Find("HitEffect(Clone)").transform.position);
+        var effectEnd = Control.hitEffectPrefab.GetComponent<Animator>().controller.layers[0].states[0].behaviours[0];
+        Assert.True(effectEnd);
         Frames(1);
         Assert.Null(GameObject.Find("HitEffect(Clone)"));
+        Assert.False(effectEnd);
     }
 
     [Fact]
