@@ -134,6 +134,14 @@ public class EnemyTests : Play
             Frames(2);
             Assert.StartsWith($"Enemy/d{(8 - k) % 8}s0", Shown("Kei"));
         }
+        var older = Sprite("Kei").gameObject.AddComponent<FlatShooterSpriteBackup>();
+        (older.actor, older.holder, older.spriteEye) = (Sprite("Kei").actor, Sprite("Kei").holder, Sprite("Kei").spriteEye);
+        Sprite("Kei").enabled = false;
+        Player.transform.position = Find("Kei").transform.position + Quaternion.Euler(0, 270, 0) * new Vector3(0, 0, 27);
+        Frames(2);
+        Assert.StartsWith("Enemy/d6s0", Shown("Kei"));
+        Object.Destroy(older);
+        Sprite("Kei").enabled = true;
         Enemy("Kei").enabled = false;
         var frames = new HashSet<string>();
         for (int i = 0; i < 30; i++)

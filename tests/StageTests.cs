@@ -141,6 +141,12 @@ public class StageTests : Play
         Seconds(1);
         Assert.Equal(0, Alpha("DamageEffect"));
 
+        var stone = new GameObject("Stone") { tag = "EnemyShot" };
+        stone.transform.localPosition = Player.transform.position;
+        stone.AddComponent<BoxCollider>().isTrigger = true;
+        Frames(1);
+        Assert.Equal("85", Hud("HPText"));
+        Object.Destroy(stone);
         ShotAtPlayer(200);
         Assert.False(Control.alive);
         Assert.Equal(("0", "0", 1f), (Hud("HPText"), Hud("ScoreText"), Alpha("GameOverText")));
