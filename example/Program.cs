@@ -5,11 +5,10 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
+using static Host;
 
 static class Program
 {
-    const float FrameTime = 1 / 30f;
-
     static void Main()
     {
         Scenes.Register();
@@ -22,50 +21,29 @@ static class Program
         Endless();
     }
 
-    static GameObject Player => GameObject.Find("/Player");
-    static string Text(string name) => GameObject.Find("/Canvas/UIImage/" + name).GetComponent<Text>().text;
-    static float Alpha(string name) => GameObject.Find("/Canvas/" + name).GetComponent<CanvasRenderer>().GetAlpha();
-    static int Count(string name) => Engine.objects.Count(o => o.name == name);
-
     // HUDと、いま見えているもの
-    static void Hud(string step)
+    static void Show(string step)
     {
         var shown = new[] { "FirstCommentText", "StageClearText", "GameOverText" }.Where(n => Alpha(n) > 0)
             .Select(n => GameObject.Find("/Canvas/" + n).GetComponent<Text>().text)
             .Concat(new[] { "DamageEffect", "ItemGetEffect" }.Where(n => Alpha(n) > 0).Select(n => n + " " + Alpha(n)));
         if (GameObject.Find("/Canvas/NextButton").GetComponent<CanvasGroup>().alpha > 0) shown = shown.Append("Next button");
         if (GameObject.Find("/Canvas/Pause").GetComponent<CanvasGroup>().alpha > 0) shown = shown.Append("Pause");
-        Console.WriteLine($"  {step,-34} HP {Text("HPText"),3}  Ammo {Text("AmmoText"),3}  Score {Text("ScoreText"),6}  "
-            + $"Orbs {Text("BlueOrbText")}  cursor {(Cursor.visible ? "shown" : "hidden")} {Cursor.lockState}  [{string.Join(", ", shown)}]");
-    }
-
-    // 敵の弾をプレイヤーに向けて撃つ（敵の代わり）
-    static void ShotAtPlayer()
-    {
-        var shot = (GameObject)UnityEngine.Object.Instantiate(Scenes.enemyShot, Player.transform.position + new Vector3(0, 0, 4), Quaternion.identity);
-        shot.GetComponent<EnemyShot>().velocity = new Vector3(0, 0, -0.3f);
-        Frames(20);
-    }
-
-    static void Pick(string item)
-    {
-        Player.transform.position = GameObject.Find("/" + item).transform.position;
-        Frames(1);
-        Hud("picked " + item);
-        Player.transform.position = new Vector3(0, 1, 0);
+        Console.WriteLine($"  {step,-34} HP {Hud("HPText"),3}  Ammo {Hud("AmmoText"),3}  Score {Hud("ScoreText"),6}  "
+            + $"Orbs {Hud("BlueOrbText")}  cursor {(Cursor.visible ? "shown" : "hidden")} {Cursor.lockState}  [{string.Join(", ", shown)}]");
     }
 
     static void Fire(int frames)
     {
-        int effects = 0, ammo = int.Parse(Text("AmmoText")), sounds = Player.GetComponent<AudioSource>().played.Count;
+        int effects = 0, ammo = int.Parse(Hud("AmmoText")), sounds = Player.GetComponent<AudioSource>().played.Count;
         for (int i = 0; i < frames; i++)
         {
             Frames(1, "Fire1");
             effects += Count("HitEffect(Clone)");
         }
         Frames(1);
-        Hud($"Fire1 held {frames} frames");
-        Console.WriteLine($"    {ammo - int.Parse(Text("AmmoText"))} shots, {effects} hit effects, "
+        Show($"Fire1 held {frames} frames");
+        Console.WriteLine($"    {ammo - int.Parse(Hud("AmmoText"))} shots, {effects} hit effects, "
             + $"{Player.GetComponent<AudioSource>().played.Count - sounds} sounds, gun UI Shot: {GameObject.Find("BukiUI").GetComponent<Animator>().GetBool("Shot")}");
     }
 
@@ -74,24 +52,31 @@ static class Program
         Console.WriteLine("== Stage \"test\" ==");
         Engine.Load("test");
         Frames(1);
-        Hud("start");
+        Show("start");
         Frames(90);
-        Hud("3 s later");
+        Show("3 s later");
         Fire(30);
         ShotAtPlayer();
-        Hud("an enemy shot hits the player");
+        Show("an enemy shot hits the player");
         Frames(1, "Escape");
-        Hud($"Escape: timeScale {Time.timeScale}");
+        Show($"Escape: timeScale {Time.timeScale}");
         Frames(30, "Fire1");
-        Hud("Fire1 held while paused");
+        Show("Fire1 held while paused");
         Frames(1, "Escape");
-        Hud($"Escape again: timeScale {Time.timeScale}");
-        foreach (var item in new[] { "AID", "AMMO", "BLACK_ORB" }) Pick(item);
+        Show($"Escape again: timeScale {Time.timeScale}");
+        foreach (var item in new[] { "AID", "AMMO", "BLACK_ORB" })
+        {
+            Pick(item);
+            Show("picked " + item);
+        }
         Fire(1);
-        Pick("BLUE_ORB");
-        Pick("BLUE_ORB");
+        foreach (var orb in new[] { "1st", "2nd" })
+        {
+            Pick("BLUE_ORB");
+            Show($"picked the {orb} BLUE_ORB");
+        }
         ShotAtPlayer();
-        Hud("an enemy shot after the clear");
+        Show("an enemy shot after the clear");
         GameObject.Find("/Canvas/NextButton").SendMessage("click");
         Frames(1);
         Console.WriteLine($"  Next button clicked -> scene \"{SceneManager.GetActiveScene().name}\"");
@@ -103,7 +88,7 @@ static class Program
         Frames(90);
         Player.transform.position = new Vector3(0, -25, 0);
         Frames(1);
-        Hud("fell below -20");
+        Show("fell below -20");
         Console.WriteLine($"    controller height {Player.GetComponent<CharacterController>().height}, "
             + $"canControl {Player.GetComponent<CharacterMotor>().canControl}, MouseLook enabled {Player.GetComponent<MouseLook>().enabled}");
         Frames(1, "Fire1");
@@ -112,12 +97,7 @@ static class Program
         Frames(1, "Fire1");
         Frames(1);
         Console.WriteLine($"  Fire1 after 2 s -> scene \"{SceneManager.GetActiveScene().name}\" loaded again");
-        Hud("start");
-    }
-
-    static void Frames(int count, params string[] held)
-    {
-        for (int i = 0; i < count; i++) Engine.Frame(FrameTime, held);
+        Show("start");
     }
 
     // ボタンを押して、読み込まれたシーンを表示する
@@ -165,7 +145,7 @@ static class Program
             Console.WriteLine($"    {name} at {enemy.transform.position} HP {control.m_nHP,3} recog {control.recog,-5} "
                 + $"{State(enemy, "Base Layer", "Stand,Walk,Attack,Damage,Dying,Dead,Nupu"),-6} / {State(enemy, "AttackMove", "NotRecog,Attack,Haikai,InPosition"),-10} "
                 + $"sprite {enemy.GetComponentInChildren<SpriteRenderer>().sprite?.name}  shots flying {Count("EnemyShot(Clone)")}  "
-                + $"player HP {Text("HPText")} score {Text("ScoreText")}");
+                + $"player HP {Hud("HPText")} score {Hud("ScoreText")}");
         }
     }
 
@@ -204,12 +184,15 @@ static class Program
         Console.WriteLine("== Stage \"LastBattle\": the boss ED ==");
         Engine.Load("LastBattle");
         Frames(1);
-        Hud("start");
-        Pick("BLUE_ORB");
-        Pick("BLUE_ORB");
+        Show("start");
+        foreach (var orb in new[] { "1st", "2nd" })
+        {
+            Pick("BLUE_ORB");
+            Show($"picked the {orb} BLUE_ORB");
+        }
         Player.transform.position = new Vector3(0, 1, 20);
         FaceAndShoot("ED", 3);
-        Hud("ED defeated");
+        Show("ED defeated");
         var explosions = new System.Collections.Generic.HashSet<GameObject>();
         for (int i = 0; i < 60; i++)
         {
@@ -227,7 +210,7 @@ static class Program
         {
             Frames(75);
             Console.WriteLine($"  {2.5f * (i + 1)} s: enemies {Engine.objects.Count(o => o.name.StartsWith("Kei") && o.name.EndsWith("(Clone)"))} "
-                + $"items {Engine.objects.Count(o => o.tag == "Item" && o.name.EndsWith("(Clone)"))} spawned, player HP {Text("HPText")}");
+                + $"items {Engine.objects.Count(o => o.tag == "Item" && o.name.EndsWith("(Clone)"))} spawned, player HP {Hud("HPText")}");
         }
     }
 }

@@ -6,24 +6,9 @@ using Xunit;
 
 public class StageTests : Play
 {
-    static float Alpha(string name) => GameObject.Find("/Canvas/" + name).GetComponent<CanvasRenderer>().GetAlpha();
     static CanvasGroup Group(string name) => GameObject.Find("/Canvas/" + name).GetComponent<CanvasGroup>();
     static List<AudioClip> Played => Player.GetComponent<AudioSource>().played;
     static int HitEffects => Count("HitEffect(Clone)");
-
-    static GameObject Shoot(Vector3 from, Vector3 velocity, int damage = 10)
-    {
-        var shot = (GameObject)Object.Instantiate(Scenes.enemyShot, from, Quaternion.identity);
-        shot.GetComponent<EnemyShot>().velocity = velocity;
-        shot.GetComponent<EnemyShot>().damage = damage;
-        return shot;
-    }
-
-    static void ShotAtPlayer(int damage = 10)
-    {
-        Shoot(Player.transform.position + new Vector3(0, 0, 4), new Vector3(0, 0, -0.3f), damage);
-        Frames(15);
-    }
 
     [Fact]
     public void StageStartsWithTheHudAndTheFirstCommentForThreeSeconds()
