@@ -156,6 +156,13 @@ public class EnemyTests : Play
         Assert.EndsWith("f1", Shown("Kei"));
         Seconds(0.5f);
         Assert.EndsWith("f1", Shown("Kei"));
+        var effect = new GameObject("Effect");
+        var shown = effect.AddComponent<SpriteRenderer>();
+        var holder = effect.AddComponent<SpriteHolder>();
+        (holder.actorStates, holder.stateLengths, holder.allSprites) = (1, 1, Enumerable.Repeat(Resources.Load<Sprite>("Effect/explosion"), 8).ToArray());
+        effect.AddComponent<FlatShooterSprite>().allAround = true;
+        Frames(1);
+        Assert.Equal("Effect/explosion", shown.sprite.name);
     }
 
     [Fact]

@@ -26,7 +26,7 @@ public class FlatShooterSprite : MonoBehaviour {
 
     // Use this for initialization
     void Start () {
-		if(holder == null || actor == null || spriteEye == null){
+		if(!allAround && (holder == null || actor == null || spriteEye == null)){
 			Debug.Log(
 				"Viewer, actor, spriteEye, or holder is not set in FlatShooterSprite.");
 			return;
