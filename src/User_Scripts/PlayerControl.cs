@@ -472,8 +472,8 @@ public class PlayerControl : MonoBehaviour {
             // 青球数のマックス補正
             blueOrbNum = allBlueOrbNum;
 
-            GameObject GameObjectText = GameObject.Find(("/Canvas/StageClearText"));
-            GameObjectText.GetComponent<CanvasRenderer>().SetAlpha(1.0f);
+            GameObject stageClearText = GameObject.Find(("/Canvas/StageClearText"));
+            stageClearText.GetComponent<CanvasRenderer>().SetAlpha(1.0f);
 
             // ボタンも表示
             buttonGroup.interactable = true;
@@ -500,12 +500,12 @@ public class PlayerControl : MonoBehaviour {
     OnTriggerStay(Collider collisionInfo)
     {
         // 当たってるオブジェクトを取得
-        GameObject getTag;
-        getTag = collisionInfo.gameObject;
+        GameObject hitObject;
+        hitObject = collisionInfo.gameObject;
 
         // タグを取得　"EnemyShot"タグだったら
         string tag;
-        tag = getTag.tag;
+        tag = hitObject.tag;
 
         if (tag == "EnemyShot")
         {
