@@ -370,8 +370,7 @@ public class PlayerControl : MonoBehaviour {
         }
 
         // オーディオを再生
-        float fRand = Random.Range(0, 3);
-        soundManager.play((int)fRand);
+        soundManager.play(Random.Range(0, 3));
 
         updateText();
     }
@@ -384,10 +383,9 @@ public class PlayerControl : MonoBehaviour {
         updateText();
 
         // コントローラーを止める
-        GameObject ChildGameObject = this.gameObject;
-        ChildGameObject.GetComponentInParent<CharacterController>().height = 0.1f;
-        ChildGameObject.GetComponentInParent<CharacterMotor>().canControl = false;
-        ChildGameObject.GetComponentInParent<MouseLook>().enabled = false;
+        GetComponentInParent<CharacterController>().height = 0.1f;
+        GetComponentInParent<CharacterMotor>().canControl = false;
+        GetComponentInParent<MouseLook>().enabled = false;
 
         GameObject gameOverText = GameObject.Find(("/Canvas/GameOverText"));
         gameOverText.GetComponent<CanvasRenderer>().SetAlpha(1.0f);

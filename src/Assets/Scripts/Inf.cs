@@ -42,7 +42,7 @@ public class Inf : MonoBehaviour {
             float r = 10 + Random.Range(0,5);
             Vector3 v = getRandomCircleArea(Vector3.zero, r);
             v.y = 1.0f;
-            GameObject go = (GameObject)Instantiate(itemPrefabs[nIndex], v , Quaternion.identity);
+            Instantiate(itemPrefabs[nIndex], v, Quaternion.identity);
         }
 
 	    if(genInterval.step(1))
