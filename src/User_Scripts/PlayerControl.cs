@@ -81,16 +81,16 @@ public class PlayerControl : MonoBehaviour {
         // 初期化
         alive = true;
 
-        GameObject firstCommentText = GameObject.Find(("/Canvas/FirstCommentText"));
+        GameObject firstCommentText = GameObject.Find("/Canvas/FirstCommentText");
         firstCommentText.GetComponent<CanvasRenderer>().SetAlpha(1.0f);
         firstCommentAliveCounter.aliveTime = 3.0f;
 
         // ステージクリア表示をすべて透明にする
-        GameObject stageClearText = GameObject.Find(("/Canvas/StageClearText"));
+        GameObject stageClearText = GameObject.Find("/Canvas/StageClearText");
         stageClearText.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
 
         // ゲームオーバー表示をすべて透明にする
-        GameObject gameOverText = GameObject.Find(("/Canvas/GameOverText"));
+        GameObject gameOverText = GameObject.Find("/Canvas/GameOverText");
         gameOverText.GetComponent<CanvasRenderer>().SetAlpha(0.0f);
        
         // 画面の中心
@@ -115,7 +115,7 @@ public class PlayerControl : MonoBehaviour {
         blueOrbText = GameObject.Find("/Canvas/UIImage/BlueOrbText").GetComponent<Text>();
 
         // buttonGroupを取得
-        buttonGroup = GameObject.Find(("/Canvas/NextButton")).GetComponent<CanvasGroup>();
+        buttonGroup = GameObject.Find("/Canvas/NextButton").GetComponent<CanvasGroup>();
         buttonGroup.interactable = false;
         buttonGroup.alpha = 0;
 
@@ -387,7 +387,7 @@ public class PlayerControl : MonoBehaviour {
         GetComponentInParent<CharacterMotor>().canControl = false;
         GetComponentInParent<MouseLook>().enabled = false;
 
-        GameObject gameOverText = GameObject.Find(("/Canvas/GameOverText"));
+        GameObject gameOverText = GameObject.Find("/Canvas/GameOverText");
         gameOverText.GetComponent<CanvasRenderer>().SetAlpha(1.0f);
 
         // カーソルのロックを解除
@@ -421,7 +421,7 @@ public class PlayerControl : MonoBehaviour {
         }
 
         // 画面が赤くなるようにカラーを設定
-        GameObject ptDamageEffect = GameObject.Find(("/Canvas/DamageEffect"));
+        GameObject ptDamageEffect = GameObject.Find("/Canvas/DamageEffect");
         if (ptDamageEffect == true)
         {
             DamageEffect de = ptDamageEffect.GetComponent<DamageEffect>();
@@ -470,7 +470,7 @@ public class PlayerControl : MonoBehaviour {
             // 青球数のマックス補正
             blueOrbNum = allBlueOrbNum;
 
-            GameObject stageClearText = GameObject.Find(("/Canvas/StageClearText"));
+            GameObject stageClearText = GameObject.Find("/Canvas/StageClearText");
             stageClearText.GetComponent<CanvasRenderer>().SetAlpha(1.0f);
 
             // ボタンも表示
