@@ -8,7 +8,7 @@ public class VelocityChecker : MonoBehaviour {
 
 	// Use this for initialization
 	void Start () {
-		standstill = new Vector3(0.0f, 0.0f, 0.0f);
+		standstill = Vector3.zero;
 		controller = gameObject.GetComponent<CharacterController>();
 	}
 	

@@ -347,7 +347,7 @@ public class PlayerControl : MonoBehaviour {
                 GameObject hitEffect = (GameObject)Instantiate(hitEffectPrefab, hit.point, Quaternion.identity);
                 hitEffect.transform.LookAt(
                     this.gameObject.transform,
-                    new Vector3(0.0f,1.0f,0.0f));
+                    Vector3.up);
 
                 // ダメージを与える
                 EnemyController ec = targetGameObject.GetComponent<EnemyController>();
@@ -362,7 +362,7 @@ public class PlayerControl : MonoBehaviour {
                 GameObject hitEffect = (GameObject)Instantiate(hitEffectPrefab, ray.GetPoint(maxDistance), Quaternion.identity);
                 hitEffect.transform.LookAt(
                     this.gameObject.transform,
-                    new Vector3(0.0f,1.0f,0.0f));
+                    Vector3.up);
 
                 // あたっていないのでnullをセット
                 targetGameObject = null;
