@@ -494,8 +494,7 @@ public class PlayerControl : MonoBehaviour {
         updateText();
     }
 
-    void
-    OnTriggerStay(Collider collisionInfo)
+    void OnTriggerStay(Collider collisionInfo)
     {
         // 当たってるオブジェクトを取得
         GameObject hitObject;

@@ -1,7 +1,6 @@
 using UnityEngine;
 
-public class
-StageInfo : MonoBehaviour
+public class StageInfo : MonoBehaviour
 {
 
     // ステージタイプ

@@ -18,20 +18,17 @@ public class TitleScene : MonoBehaviour {
     // クリックされたら
     public void OnClick()
     {
-        UnityEngine.SceneManagement.
-            SceneManager.LoadScene("FirstTalk");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("FirstTalk");
     }
 
     public void inf()
     {
-        UnityEngine.SceneManagement.
-            SceneManager.LoadScene("Inf");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Inf");
     }
 
     public void fun()
     {
-        UnityEngine.SceneManagement.
-            SceneManager.LoadScene("Fun");
+        UnityEngine.SceneManagement.SceneManager.LoadScene("Fun");
     }
 
     // ゲーム終了
