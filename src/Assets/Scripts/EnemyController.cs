@@ -263,7 +263,7 @@ public class EnemyController : MonoBehaviour
 
             // attack
             bCanAttack = bCanAttack && !bAttacking;
-            if (bCanAttack && recog && isMovable() && recog && attackCounter.step(1))
+            if (bCanAttack && recog && isMovable() && attackCounter.step(1))
             {
                 attackCounter.reset();
                 animator.SetBool("Walk", false);
